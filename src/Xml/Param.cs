@@ -52,7 +52,7 @@ namespace Prinovex.Api.Xml
 		{
 			Param p = getSubParam(pn);
 			if(p!=null)
-					return p.m_Value;
+					return p.m_Value == null ? "" : p.m_Value;
 			return "";
 		}
 	}
