@@ -130,7 +130,8 @@ namespace MailStandIn
 				msg.m_read = true;
 				return "0" + msg.raw();
 			}
-			if(acc == null)
+			// a request naming a folder or a message fails when its account, folder or message is unknown
+			if(acc == null || (p.ContainsKey("foldername") && msgs == null) || (p.ContainsKey("messageid") && msg == null))
 				return response("fail", "");
 
 			System.Text.StringBuilder rt = new System.Text.StringBuilder();
@@ -163,41 +164,30 @@ namespace MailStandIn
 					break;
 				case "R_MessageAdmin/SendMessage":
 					return send(p, key, acc);
+				case "R_MessageAdmin/GetMessageCount":
+					rt.Append(elem("messagecount", "" + msgs.Count));
+					break;
+				case "R_MessageAdmin/GetMessageIDList":
+				case "R_MessageAdmin/GetRMessageList":
+					int from = Math.Max(0, getInt(p["from"]));
+					int to = Math.Min(msgs.Count, from + getInt(p["count"]));
+					for(int i = from; i < to; i++)
+					{
+						Message m = (Message)msgs[i];
+						if(action == "R_MessageAdmin/GetMessageIDList")
+							rt.Append("<message messageid=\"" + SecurityElement.Escape(m.m_id) + "\"/>");
+						else
+							rt.Append(m.summary());
+					}
+					break;
+				case "R_MessageAdmin/GetRMessage":
+					rt.Append(msg.summary());
+					break;
+				case "R_MessageAdmin/GetRMessageContent":
+					msg.m_read = true;
+					rt.Append("<message>" + elem("content", msg.m_body) + "</message>");
+					break;
 				default:
-					if(msgs == null)
-						return response("fail", "");
-					if(action == "R_MessageAdmin/GetMessageCount")
-					{
-						rt.Append(elem("messagecount", "" + msgs.Count));
-						break;
-					}
-					if(action == "R_MessageAdmin/GetMessageIDList" || action == "R_MessageAdmin/GetRMessageList")
-					{
-						int from = Math.Max(0, getInt(p["from"]));
-						int to = Math.Min(msgs.Count, from + getInt(p["count"]));
-						for(int i = from; i < to; i++)
-						{
-							Message m = (Message)msgs[i];
-							if(action == "R_MessageAdmin/GetMessageIDList")
-								rt.Append("<message messageid=\"" + SecurityElement.Escape(m.m_id) + "\"/>");
-							else
-								rt.Append(m.summary());
-						}
-						break;
-					}
-					if(msg == null)
-						return response("fail", "");
-					if(action == "R_MessageAdmin/GetRMessage")
-					{
-						rt.Append(msg.summary());
-						break;
-					}
-					if(action == "R_MessageAdmin/GetRMessageContent")
-					{
-						msg.m_read = true;
-						rt.Append("<message>" + elem("content", msg.m_body) + "</message>");
-						break;
-					}
 					return response("fail", "");
 			}
 			return response("ok", rt.ToString());
