@@ -22,9 +22,8 @@ namespace Prinovex.Api.Xml
 			doc.XmlResolver = null;
 			StringReader sr = new StringReader(strXml);
 			doc.Load(sr);			
-			// Only the first child is walked, so an XML declaration or leading comment before the
-			// root element would become the root of every path.
-			XmlNode First = doc.FirstChild;
+			// Only the root element is walked, so an XML declaration or comment before it is skipped.
+			XmlNode First = doc.DocumentElement;
 			ParseNode(null, First, "");
 			sr.Close();
 		}

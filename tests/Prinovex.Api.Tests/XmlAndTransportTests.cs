@@ -25,6 +25,9 @@ namespace Prinovex.Api.Tests
 			Assert.Null(((Param)all[1]).getAttribte("missing"));
 			Assert.Equal("", c.getParamString("response.missing"));
 			Assert.Null(c.getParamString_null("response.missing"));
+			c = new ConfParam();
+			c.OpenString("<?xml version=\"1.0\"?><!-- reply --><response><result>fail</result></response>");
+			Assert.Equal("fail", c.getParamString("response.result"));
 		}
 
 		[Fact]
