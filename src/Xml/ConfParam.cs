@@ -23,8 +23,7 @@ namespace Prinovex.Api.Xml
 			StringReader sr = new StringReader(strXml);
 			doc.Load(sr);			
 			// Only the root element is walked, so an XML declaration or comment before it is skipped.
-			XmlNode First = doc.DocumentElement;
-			ParseNode(null, First, "");
+			ParseNode(null, doc.DocumentElement, "");
 			sr.Close();
 		}
 

@@ -24,8 +24,7 @@ namespace Prinovex.Api.Xml
 		/// </summary>
 		public string getAttribte(string key)
 		{
-			String value = m_sdAttrs[key];
-			return value;
+			return m_sdAttrs[key];
 		}
 		
 		/// <summary>

@@ -19,7 +19,7 @@ namespace Prinovex.Api.Tests
 			Assert.Equal("3", c.getParamString("response.property.num"));
 			ArrayList all = c.getParams("response.message");
 			Assert.Equal(2, all.Count);
-			Assert.Equal("a", ((Param)c.getParam("response.message")).getAttribte("id"));
+			Assert.Equal("a", c.getParam("response.message").getAttribte("id"));
 			Assert.Equal("", ((Param)all[0]).getSubParamString("subject"));
 			Assert.Equal("x & y", ((Param)all[1]).getSubParamString("subject"));
 			Assert.Null(((Param)all[1]).getAttribte("missing"));
