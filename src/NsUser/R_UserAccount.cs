@@ -252,10 +252,10 @@ namespace Prinovex.Api.NsUser
 				// return fail
 				return -1;
 			}
-			string stry = retc.getParamString("response.property.num");
+			string strNum = retc.getParamString("response.property.num");
 			n = 0;
 			try{
-			n = int.Parse(stry);
+			n = int.Parse(strNum);
 			}
 			catch(Exception)
 			{
