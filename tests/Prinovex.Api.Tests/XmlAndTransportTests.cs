@@ -31,7 +31,7 @@ namespace Prinovex.Api.Tests
 		}
 
 		[Fact]
-		public void AJobReturnsItsTransportResultWhenNothingListens()
+		public void ACallReturnsItsTransportResultWhenNothingListens()
 		{
 			TcpListener l = new TcpListener(IPAddress.Loopback, 0);
 			l.Start();

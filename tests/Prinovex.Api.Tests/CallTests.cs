@@ -10,14 +10,15 @@ using Xunit;
 namespace Prinovex.Api.Tests
 {
 	/// <summary>
-	/// Jobs 1 to 14 through a real Env on the mail server stand-in, a new one for each test.
+	/// Every call of R_UserAccount, R_FolderAdmin and R_MessageAdmin through a real Env on the mail
+	/// server stand-in, a new one for each test.
 	/// </summary>
-	public class JobTests : IDisposable
+	public class CallTests : IDisposable
 	{
 		MailServer m_srv = new MailServer(0, 3, 100);
 		Env m_env;
 
-		public JobTests()
+		public CallTests()
 		{
 			m_srv.Start();
 			m_env = new Env("127.0.0.1", m_srv.m_port);
